@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker attribute carrying no data; it only tags fields for property drawing.
+/// </summary>
+public class ContainerWrapperAttribute : PropertyAttribute
+{
+    public ContainerWrapperAttribute()
+    {
+    }
+}

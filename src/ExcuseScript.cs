@@ -1,0 +1,28 @@
+using TELVOVIO.Engine;
+
+public class ExcuseScript : ContextualBooster
+{
+	public bool InfiniteMove;
+	public int AdditionalMove = 10;
+	
+	protected override void ActivateBooster()
+	{
+        // Either raises both lateness thresholds by AdditionalMove, e.g. 10 each, or disables
+        // lateness entirely; lateBonus is set in both cases.
+        if (!InfiniteMove)
+        {
+		    Singleton<GameManager>.Instance.LatePar += AdditionalMove;
+		    Singleton<GameManager>.Instance.ExpelledPar += AdditionalMove;
+        }
+        else
+        {
+		    Singleton<GameManager>.Instance.cantBeLate = true;   
+        }
+
+        Singleton<GameManager>.Instance.lateBonus = true;
+	}
+
+    protected override void InitializeBooster() { }
+    protected override void UpdateBooster() { }
+    protected override void DisposeBooster() { }
+}

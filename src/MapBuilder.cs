@@ -1,0 +1,27 @@
+using UnityEngine;
+
+public abstract class MapBuilder<T> : MonoBehaviour where T : Map
+{
+    protected T SourceMap;
+
+    protected abstract void BuildMap();
+
+    protected virtual void Awake()
+    {
+        // BuildMap runs on start, on each step and on completion, so it must handle partly
+        // generated maps.
+        MapGenerator.OnGenerationStarted += BuildMap;
+        MapGenerator.OnGenerationStep += BuildMap;
+        MapGenerator.OnGenerationCompleted += OnMapGenerated;
+    }
+
+    protected virtual void Start()
+    {
+        SourceMap = GetComponent<T>();
+    }
+
+    protected virtual void OnMapGenerated()
+    {
+        BuildMap();
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace TELVOVIO.Engine
+{
+	public interface ProductsDetailsListener {
+		/// <summary>
+		/// The details arrive as a list of strings, one per entry.
+		/// </summary>
+		void OnProductsDetailsReceive(List<string> JDProductsDetailsListener);
+
+		void OnProductsDetailsReceiveFailure(BillingResponseCode responseCode);
+
+		void OnProductsDetailsReceiveError(string errorMessage);
+	}
+}
