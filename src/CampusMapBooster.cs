@@ -1,4 +1,5 @@
 using TELVOVIO.Engine;
+using CasualUtilities;
 
 /// <summary>
 /// Reveals the Question and Special spaces of the current map.

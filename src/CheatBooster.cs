@@ -7,9 +7,9 @@ public class CheatBooster : ContextualBooster
     protected override void ActivateBooster()
     {
         // Resolves only while a question UI is open; the sound and End still run either way.
-        if (TELVOVIO.Engine.Singleton<QuestionManager>.Instance.UI != null)
+        if (CasualUtilities.Singleton<QuestionManager>.Instance.UI != null)
         {
-            TELVOVIO.Engine.Singleton<QuestionManager>.Instance.UI.Resolve();
+            CasualUtilities.Singleton<QuestionManager>.Instance.UI.Resolve();
         }
 		
 		CasualUtilities.Singleton<SoundManager>.Instance.Play("boosters", false);

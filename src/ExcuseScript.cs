@@ -1,4 +1,5 @@
 using TELVOVIO.Engine;
+using CasualUtilities;
 
 public class ExcuseScript : ContextualBooster
 {

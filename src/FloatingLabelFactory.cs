@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 
-public class FloatingLabelFactory : TELVOVIO.Engine.Singleton<FloatingLabelFactory> {
+public class FloatingLabelFactory : CasualUtilities.Singleton<FloatingLabelFactory> {
 
 	[System.Serializable] 
 	public class SpecialLabelByValue

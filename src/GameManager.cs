@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using TELVOVIO.Engine;
+using CasualUtilities;
 
 
 public class GameManager : Singleton<GameManager>

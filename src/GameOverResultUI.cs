@@ -1,4 +1,5 @@
 using TELVOVIO.Engine;
+using CasualUtilities;
 using UnityEngine;
 
 /// <summary>

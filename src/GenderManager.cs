@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using TELVOVIO.Engine;
+using CasualUtilities;
 using UnityEngine;
 
 public class GenderManager : Singleton<GenderManager>

@@ -23,7 +23,7 @@ public class HexMapBuilderDebug : MapBuilder<HexMap>
 			{
 				Index2D coord = new Index2D(i, j);
 
-				if (SourceMap.Types[i, j] != TileType.INACTIVE)
+				if (SourceMap.Types[i, j] != TileType.NONE)
 				{
 					MapTile tempTile = SourceMap.Tiles[i, j];
 					GameObject tilesGameObject = null;

@@ -315,7 +315,7 @@ public class HexMapBuilderNGUI : MapBuilder<HexMap>
                         bool mainAtTop = topLeft || bottomLeft || centerIn;
 
                         // Regroup tiles
-                        ObstacleMapTile.Regroup(newGroup, mainAtTop ? ObstacleMapTile.GroupType.TRIANGLE_TOP : ObstacleMapTile.GroupType.TRIANGLE_BOT);
+                        ObstacleMapTile.Regroup(newGroup, mainAtTop ? ObstacleMapTile.GroupType.TRIANGLE_TOP : ObstacleMapTile.GroupType.TRIANGLE_DOWN);
 
                         // Sort group correctly
                         newGroup.Sort((ObstacleMapTile obs1, ObstacleMapTile obs2) =>

@@ -24,4 +24,12 @@ public abstract class MapBuilder<T> : MonoBehaviour where T : Map
     {
         BuildMap();
     }
+
+    /// <summary>
+    /// Called on inspector changes; by default it only rebuilds.
+    /// </summary>
+    public virtual void CleanAndRebuild()
+    {
+        BuildMap();
+    }
 }

@@ -275,7 +275,7 @@ public class MapGenerator : Singleton<MapGenerator>
 				Random.Range(0, GenData.SourceMap.Height)
 			);
 
-			if ( GenData.SourceMap.Types[tmpObstacle.x, tmpObstacle.y] == TileType.EMPTY )
+			if ( GenData.SourceMap.Types[tmpObstacle.x, tmpObstacle.y] == TileType.NONE )
 			{
 				GenData.SourceMap.SetObstacle(tmpObstacle);
 				GenData.obstacles.Add(tmpObstacle);
@@ -297,7 +297,7 @@ public class MapGenerator : Singleton<MapGenerator>
 		{
 			for (int y = 0; y < GenData.SourceMap.Height; y++)
 			{
-				if (GenData.SourceMap.Types[x, y] == TileType.EMPTY)
+				if (GenData.SourceMap.Types[x, y] == TileType.NONE)
 				{
 					Index2D tmpTileCoord = new Index2D(x, y);
 
@@ -463,7 +463,7 @@ public class MapGenerator : Singleton<MapGenerator>
 
 		for (int x = 0; x < GenData.SourceMap.Height; x++)
 		{
-			if (GenData.SourceMap.Types[0, x] == TileType.EMPTY)
+			if (GenData.SourceMap.Types[0, x] == TileType.NONE)
 			{
                 Index2D tmpTileCoord = new Index2D(0, x);
 
@@ -488,7 +488,7 @@ public class MapGenerator : Singleton<MapGenerator>
         #region Exit Search
         for (int y = 0; y < GenData.SourceMap.Height; y++)
         {
-			if (GenData.SourceMap.Types[GenData.SourceMap.Width - 1, y] == TileType.EMPTY)
+			if (GenData.SourceMap.Types[GenData.SourceMap.Width - 1, y] == TileType.NONE)
 			{
                 Index2D tmpRoom = new Index2D(GenData.SourceMap.Width - 1, y);
 
@@ -496,10 +496,9 @@ public class MapGenerator : Singleton<MapGenerator>
 			}
         }
 
-		// The fallback uses column 0, not the last column, when no open exit tile exists.
 		Index2D finalExitCoords		= (GenData.candidates.Count > 0) ?
 										GenData.candidates.ElementAt( Random.Range(0, GenData.candidates.Count) ) :
-										new Index2D(0, Random.Range(0, GenData.SourceMap.Height)) ;
+										new Index2D(GenData.SourceMap.Width - 1, Random.Range(0, GenData.SourceMap.Height)) ;
 
 		if (GenData.candidates.Count <= 0)
 		{
@@ -535,7 +534,7 @@ public class MapGenerator : Singleton<MapGenerator>
 		{
 			for (int y = 0; y < GenData.SourceMap.Height; y++)
 			{
-				if (GenData.SourceMap.Types[0, y] == TileType.EMPTY)
+				if (GenData.SourceMap.Types[0, y] == TileType.NONE)
 				{
 	                Index2D tmpTileCoord = new Index2D(0, y);
 
@@ -565,7 +564,7 @@ public class MapGenerator : Singleton<MapGenerator>
 		{
 	        for (int y = 0; y < GenData.SourceMap.Height; y++)
 	        {
-				if (GenData.SourceMap.Types[GenData.SourceMap.Width - 1, y] == TileType.EMPTY)
+				if (GenData.SourceMap.Types[GenData.SourceMap.Width - 1, y] == TileType.NONE)
 				{
 	                Index2D tmpTileCoord = new Index2D(GenData.SourceMap.Width - 1, y);
 
@@ -579,7 +578,7 @@ public class MapGenerator : Singleton<MapGenerator>
 
 		Index2D finalExitCoords = (GenData.candidates.Count > 0) ?
 										GenData.candidates.ElementAt( Random.Range(0, GenData.candidates.Count) ) :
-										new Index2D(0, Random.Range(0, GenData.SourceMap.Height)) ;
+										new Index2D(GenData.SourceMap.Width - 1, Random.Range(0, GenData.SourceMap.Height)) ;
 
 		if (GenData.candidates.Count <= 0)
 		{
@@ -605,7 +604,7 @@ public class MapGenerator : Singleton<MapGenerator>
         {
             for (int y = 0; y < GenData.SourceMap.Height; y++)
             {
-				if (GenData.SourceMap.Types[x, y] == TileType.EMPTY)
+				if (GenData.SourceMap.Types[x, y] == TileType.NONE)
 				{
 	                Index2D tmpTileCoord = new Index2D(x, y);
 

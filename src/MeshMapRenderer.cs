@@ -120,7 +120,7 @@ public class MeshMapRenderer : MapRenderer
 			{
 				MapTile tmpTile							= SourceMap.Tiles[x,y];
 
-				if (SourceMap.Types[x,y] != TileType.EMPTY && tmpTile != null)
+				if (SourceMap.Types[x,y] != TileType.NONE && tmpTile != null)
 				{
 					Material tmpMaterial				= tmpTile.GetComponent<MeshRenderer>().material;
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using TELVOVIO.Engine;
+using CasualUtilities;
 
 /// <summary>
 /// Move bar from 0 to ExpelledPar. Green covers moves up to InTimePar and red covers moves from

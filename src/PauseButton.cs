@@ -1,5 +1,6 @@
 using UnityEngine;
 using TELVOVIO.Engine;
+using CasualUtilities;
 
 /// <summary>
 /// Pause toggle, also bound to the Android back key. It shows a dimming overlay rather than

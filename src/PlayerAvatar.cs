@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using TELVOVIO.Engine;
+using CasualUtilities;
 
 /// <summary>
 /// The avatar stays on CurrentTile until a move ends. Stopovers on a path never become CurrentTile.
@@ -112,8 +113,8 @@ public class PlayerAvatar : MonoBehaviour
     }
 
     /// <summary>
-    /// A neighbour is one step. Otherwise the avatar goes through a random shared neighbour with at
-    /// least one opening. With no shared neighbour, it moves straight there anyway.
+    /// A neighbour is one step. Otherwise the avatar goes through a random shared neighbour. With
+    /// no shared neighbour, it moves straight there anyway.
     /// </summary>
     public void MoveTo(WalkableMapTile destination)
     {
@@ -124,7 +125,7 @@ public class PlayerAvatar : MonoBehaviour
         }
         else
         {
-            List<WalkableMapTile> commonNeighbors = CurrentTile.GetCommonNeighbors(destination, minOpenings: 1);
+            List<WalkableMapTile> commonNeighbors = CurrentTile.GetCommonNeighbors(destination);
             if(commonNeighbors.Count > 0)
             {
                 WalkableMapTile stopover = CasualUtilities.Randomizer.GetRandomElementFromCollection(commonNeighbors);

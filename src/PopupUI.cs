@@ -1,5 +1,6 @@
 using System;
 using TELVOVIO.Engine;
+using CasualUtilities;
 using UnityEngine;
 
 /// <summary>
@@ -24,7 +25,7 @@ public class PopupUI : MonoBehaviour
 	// Public Methods
 	// -----------------------------
 
-	public virtual void OpenPopup( System.Action closureCallback )
+	public virtual void OpenPopup( System.Action closureCallback = null )
 	{
 		// Opening an already active popup is ignored, and the earlier callback is kept.
 		if( gameObject.activeInHierarchy )

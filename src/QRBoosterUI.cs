@@ -95,12 +95,12 @@ public class QRBoosterUI : BoosterUI
 
     public void ShowBoosterPopup()
     {
-	    // Pauses only when the popup opened. The toggle still honours Locked and the 0.7 s window,
-	    // so it can be ignored.
+	    // Pauses, without the pause popup, only when the popup opened. The pause still honours
+	    // Locked, so it can be ignored.
 	    if( PopupBooster.ShowBooster( m_booster.m_type, m_onBuyBooster, m_onBoosterPopupClose ) )
 	    {
 		    // async method to trigger UIWindow's ClosePopup
-		    GameManager.Instance.pauseButton.ToggleGamePause();
+		    GameManager.Instance.pauseButton.ToggleAchatBoosters();
 	    }
     }
 }

@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using TELVOVIO;
 using TELVOVIO.Engine;
+using CasualUtilities;
 
 /// <summary>
 /// Questions are loaded on enable, also in the editor.

@@ -5,8 +5,6 @@ using UnityEngine;
 
 using TELVOVIO.Engine;
 using CasualUtilities;
-using CasualUtilities.Notifications;
-using TELVOVIO.Teacher;
 
 /// <summary>
 /// Drives one question through a chain of tween groups. Opening leads to StartWarmup, then

@@ -13,9 +13,9 @@ public class RollersBooster : ContextualBooster
 	protected override void ActivateBooster()
 	{
 		// Saves the range before overriding it so UnequipRollers can restore it.
-		m_baseMvmtRange = TELVOVIO.Engine.Singleton<GameManager>.Instance.Player.MovementRange;
+		m_baseMvmtRange = CasualUtilities.Singleton<GameManager>.Instance.Player.MovementRange;
 		
-		TELVOVIO.Engine.Singleton<GameManager>.Instance.Player.MovementRange = MovementRange;
+		CasualUtilities.Singleton<GameManager>.Instance.Player.MovementRange = MovementRange;
 		
 		Question.OnAnswered += QuestionAnswered;
 		PlayerAvatar.OnPlayerMoveStart += PlayerStartedMoving;
@@ -57,7 +57,7 @@ public class RollersBooster : ContextualBooster
         m_lockAbort = false;
         Question.OnAnswered -= QuestionAnswered;
         PlayerAvatar.OnPlayerMoveStart -= PlayerStartedMoving;
-        TELVOVIO.Engine.Singleton<GameManager>.Instance.Player.MovementRange = m_baseMvmtRange;
+        CasualUtilities.Singleton<GameManager>.Instance.Player.MovementRange = m_baseMvmtRange;
     }
 
     /// <summary>

@@ -21,7 +21,7 @@ public class SelectThemeBooster : ContextualBooster
 	{
 		// Subscribed before the early Abort below, whose Clean unsubscribes it again.
 		Question.OnAsked += CheckMovedElseWhere;
-		PlayerAvatar player = TELVOVIO.Engine.Singleton<GameManager>.Instance.Player;
+		PlayerAvatar player = CasualUtilities.Singleton<GameManager>.Instance.Player;
 		WalkableMapTile[] tiles = player.GetTilesInRange();
 		
 		m_elligible = tiles.Where(t => t is QuestionMapTile && t.Type == TileType.QUESTION)
@@ -112,8 +112,8 @@ public class SelectThemeBooster : ContextualBooster
 		}
 		
 		m_target = targetTile;
-		// OpenQuestion is passed as the popup callback; it asks only once a theme other than
-		// UNDEFINED was picked.
+		// OpenQuestion is passed as the popup callback; it asks only once a theme other than NONE
+		// was picked.
 		m_ui.OpenPopup(OpenQuestion);
 	}
 
@@ -127,7 +127,7 @@ public class SelectThemeBooster : ContextualBooster
 	{
         // Requires the booster still active, a target and a picked theme; otherwise nothing is
         // asked.
-        if (Activated && m_target != null && m_themePicked != QuestionTheme.UNDEFINED)
+        if (Activated && m_target != null && m_themePicked != QuestionTheme.NONE)
 		{
 			// Change the question theme
 			m_target.SetQuestion(m_themePicked);

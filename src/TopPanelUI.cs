@@ -5,7 +5,7 @@ using CasualUtilities;
 /// Swaps the top panel between par bar and timer. m_tweenCounter holds how many tweens of the
 /// running transition have not yet reported completion.
 /// </summary>
-public class TopPanelUI : TELVOVIO.Engine.Singleton<TopPanelUI> {
+public class TopPanelUI : Singleton<TopPanelUI> {
 
 	public ChronoUI Chrono;
 	public ParProgressBarUI ParBar;

@@ -213,8 +213,8 @@ public abstract class WalkableMapTile : MapTile
 
     public void SetVisible()
     {
-        // Only hidden (NONE) tiles become visible; tiles already shown keep their state.
-        if (State == TileState.NONE)
+        // Only hidden tiles become visible; tiles already shown keep their state.
+        if (State == TileState.HIDDEN)
         {
             NextState = TileState.OUTOFREACH;
             SetDirty();

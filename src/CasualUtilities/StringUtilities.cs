@@ -2,7 +2,7 @@ namespace CasualUtilities
 {
 	public static class StringUtilities
 	{
-		public static string CapitalizeFirstLetter(string p_string)
+		public static string CapitalizeFirstLetter(this string p_string)
 		{
 			// This needs at least one character, because Substring(0, 1) throws on an empty
 			// string. For example, "hELLO" becomes "Hello".

@@ -1,0 +1,23 @@
+using System;
+
+namespace TELVOVIO.Engine
+{
+	/// <summary>
+	/// Pause popup. Its resume button calls Resume, and the resume action runs once it has closed.
+	/// </summary>
+	public class PopupPause : PopupUI
+	{
+		/// <summary>
+		/// Opens the popup. PauseButton calls this only when pausing; an open popup stays open.
+		/// </summary>
+		public static void Toggle(Action resume)
+		{
+			FindObjectOfType<PopupPause>(true).OpenPopup(resume);
+		}
+
+		public void Resume()
+		{
+			ClosePopup();
+		}
+	}
+}
