@@ -349,6 +349,8 @@ public class GameScene
 		boosterUI.ShopButton = Obj("Shop", prefab);
 		Button(boosterUI.ShopButton, boosterUI, "ShowBoosterPopup");
 		boosterUI.m_onBuyBooster = new EventDelegate(m_game, "OnAchatBooster");
+		// Each copy of the icon passes the type of its own booster.
+		boosterUI.m_onBuyBooster.parameters[0] = new EventDelegate.Parameter(boosterUI, "boosterType");
 		boosterUI.m_onBoosterPopupClose = new EventDelegate(m_game, "OnBoosterPopupClose");
 		list.BoosterUIPrefab = boosterUI;
 		return list;

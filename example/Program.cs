@@ -117,9 +117,9 @@ public static class Program
 		Collider collider = target.GetComponent<Collider>();
 		if (collider != null && !collider.enabled)
 			return name + " does not respond.\n";
-		target.SendMessage("OnPress", true);
-		target.SendMessage("OnPress", false);
-		target.SendMessage("OnClick");
+		target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 		return string.Empty;
 	}
 
@@ -180,7 +180,10 @@ public static class Program
 		foreach (Collider collider in UnityEngine.Object.FindObjectsOfType<Collider>())
 		{
 			if (collider.enabled && collider.GetComponent<MapTile>() == null && collider.GetComponent<PlayerAvatar>() == null)
-				text.AppendFormat("  button {0}\n", ClickName(collider.gameObject));
+			{
+				UILabel label = collider.GetComponentInChildren<UILabel>();
+				text.AppendFormat("  button {0}{1}\n", ClickName(collider.gameObject), label != null ? ": " + label.text : "");
+			}
 		}
 		return text.ToString();
 	}

@@ -24,7 +24,7 @@ namespace UnityEngine
 				foreach (Camera c in Host.SceneObjects<Camera>(false))
 				{
 					if (!c.enabled) continue;
-					if (c.tag == "MainCamera" || c.name == "MainCamera") return c;
+					if (c.gameObject.tag == "MainCamera" || c.name == "MainCamera") return c;
 					first ??= c;
 				}
 				return first;
@@ -84,7 +84,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!ownMaterial) { sharedMaterial = sharedMaterial != null ? new Material(sharedMaterial) : new Material((Shader)null); ownMaterial = true; }
+				if (!ownMaterial) { sharedMaterial = sharedMaterial != null ? new Material(sharedMaterial) : new Material(); ownMaterial = true; }
 				return sharedMaterial;
 			}
 			set { sharedMaterial = value; ownMaterial = true; }
@@ -103,15 +103,10 @@ namespace UnityEngine
 	{
 		Vector3[] verts = new Vector3[0];
 		int[] tris = new int[0];
-		Vector2[] uvs = new Vector2[0];
-		Color[] cols = new Color[0];
 
 		public Bounds bounds;
 		public Vector3[] vertices { get => (Vector3[])verts.Clone(); set { verts = (Vector3[])value.Clone(); RecalculateBounds(); } }
 		public int[] triangles { get => (int[])tris.Clone(); set => tris = (int[])value.Clone(); }
-		public Vector2[] uv { get => (Vector2[])uvs.Clone(); set => uvs = (Vector2[])value.Clone(); }
-		public Color[] colors { get => (Color[])cols.Clone(); set => cols = (Color[])value.Clone(); }
-		public int vertexCount => verts.Length;
 
 		public void RecalculateBounds()
 		{
@@ -119,21 +114,14 @@ namespace UnityEngine
 			bounds = new Bounds(verts[0], Vector3.zero);
 			foreach (Vector3 v in verts) bounds.Encapsulate(v);
 		}
-		public void Clear() { verts = new Vector3[0]; tris = new int[0]; uvs = new Vector2[0]; cols = new Color[0]; bounds = new Bounds(); }
-	}
-
-	public class Shader : Object
-	{
-		public static Shader Find(string name) => new Shader { name = name };
 	}
 
 	public class Material : Object
 	{
-		public Shader shader;
 		public Color color = Color.white;
 		public Texture mainTexture;
-		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name; }
+		public Material() { }
+		public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; }
 	}
 
 	public class Texture : Object
@@ -188,7 +176,6 @@ namespace UnityEngine
 			endTime = Host.time + (clip != null ? clip.length : 0f);
 		}
 		public void Stop() => playing = false;
-		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { }
 	}
 
 	public class ParticleSystem : Component
@@ -213,12 +200,6 @@ namespace UnityEngine
 		public Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 
-		public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
-		{
-			float s = (v1 - v0) / (t1 - t0);
-			return new AnimationCurve(new Keyframe(t0, v0, 0f, s), new Keyframe(t1, v1, s, 0f));
-		}
-
 		// Cubic Hermite between the surrounding keys; clamped outside them.
 		public float Evaluate(float t)
 		{
@@ -241,7 +222,7 @@ namespace UnityEngine
 	public enum SystemLanguage
 	{
 		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
-		Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Icelandic, Indonesian, Italian, Japanese,
+		Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese,
 		Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak,
 		Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional,
 		Unknown
@@ -256,12 +237,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => Console.WriteLine(message);
-		public static void Log(object message, Object context) => Console.WriteLine(message);
 		public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-		public static void LogWarning(object message, Object context) => LogWarning(message);
 		public static void LogError(object message) => Console.WriteLine("Error: " + message);
-		public static void LogError(object message, Object context) => LogError(message);
-		public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
 	}
 
 	public enum KeyCode

@@ -20,7 +20,7 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
 		static readonly List<(Object obj, double due)> doomed = new List<(Object, double)>();
-		internal static double time, unscaledTime, fixedTime;
+		internal static double time, fixedTime;
 		internal static int frame;
 
 		internal class PendingInvoke { public MonoBehaviour target; public string method; public double due; }
@@ -43,7 +43,6 @@ namespace UnityEngine
 			Time.deltaTime = dt;
 			Time.unscaledDeltaTime = FrameTime;
 			time += dt;
-			unscaledTime += FrameTime;
 			Input.down.Clear();
 			Input.down.UnionWith(Input.pressed);
 			Input.pressed.Clear();
@@ -104,7 +103,8 @@ namespace UnityEngine
 			doomed.Clear();
 			Input.pressed.Clear();
 			Input.down.Clear();
-			time = unscaledTime = fixedTime = 0;
+			Input.mousePosition = Vector3.zero;
+			time = fixedTime = 0;
 			frame = 0;
 			Time.deltaTime = Time.unscaledDeltaTime = 0f;
 			Time.timeScale = 1f;
@@ -140,20 +140,15 @@ namespace UnityEngine
 			return true;
 		}
 
-		// SendMessage and Invoke: a one-parameter method takes the value, else a parameterless one.
+		// SendMessage and Invoke: a one-parameter method that fits the value, else a parameterless one.
 		internal static bool Send(Component target, string message, object value)
 		{
-			MethodInfo m = value != null ? FindMethod(target.GetType(), message, 1) : null;
-			if (m != null && m.GetParameters()[0].ParameterType.IsInstanceOfType(value)) { Invoke(target, m, new[] { value }); return true; }
-			m = FindMethod(target.GetType(), message, 0);
-			if (m == null)
-			{
-				m = FindMethod(target.GetType(), message, 1);
-				if (m == null) return false;
-				Invoke(target, m, new object[] { value });
-				return true;
-			}
-			Invoke(target, m, null);
+			MethodInfo one = FindMethod(target.GetType(), message, 1), none = FindMethod(target.GetType(), message, 0);
+			Type p = one?.GetParameters()[0].ParameterType;
+			if (one != null && (value != null ? p.IsInstanceOfType(value) : none == null && !p.IsValueType))
+				Invoke(target, one, new[] { value });
+			else if (none != null) Invoke(target, none, null);
+			else return false;
 			return true;
 		}
 
@@ -169,19 +164,18 @@ namespace UnityEngine
 		// Awake once, OnEnable/OnDisable on changes, coroutines stop when the object goes inactive.
 		internal static void Refresh(GameObject go, Component only = null)
 		{
-			bool active = go.activeInHierarchy;
 			foreach (Component c in go.components.ToArray())
 			{
 				if (only != null && c != only) continue;
 				if (!(c is MonoBehaviour mb) || c.destroyed) continue;
-				active = go.activeInHierarchy;
+				bool active = go.activeInHierarchy;
 				if (active && !mb.awoken)
 				{
 					mb.awoken = true;
 					Call(mb, "Awake");
 					active = go.activeInHierarchy;
 				}
-				bool want = active && mb.enabled && !mb.destroyed;
+				bool want = active && mb.enabled;
 				if (want && !mb.live)
 				{
 					mb.live = true;
@@ -351,7 +345,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject src, Dictionary<object, object> map)
 		{
-			var go = new GameObject(src.name, false, true) { tag = src.tag, layer = src.layer, activeSelfFlag = src.activeSelfFlag };
+			var go = new GameObject(src.name, false, true) { tag = src.tag, activeSelfFlag = src.activeSelfFlag };
 			map[src] = go;
 			Transform st = src.transform, t = go.transform;
 			map[st] = t;
@@ -392,7 +386,7 @@ namespace UnityEngine
 			{
 				var copy = (Array)a.Clone();
 				map[v] = copy;
-				if (!type.GetElementType().IsValueType)
+				if (!type.GetElementType().IsPrimitive)
 					for (int i = 0; i < a.Length; i++) copy.SetValue(CopyValue(a.GetValue(i), map), i);
 				return copy;
 			}
@@ -421,13 +415,10 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time => (float)Host.time;
-		public static float unscaledTime => (float)Host.unscaledTime;
-		public static float realtimeSinceStartup => (float)Host.unscaledTime;
 		public static float deltaTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static int frameCount => Host.frame;
 	}
 
 	public static class Input

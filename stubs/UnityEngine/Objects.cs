@@ -53,7 +53,6 @@ namespace UnityEngine
 		internal bool building;    // being cloned: inactive until complete
 
 		public string tag = "Untagged";
-		public int layer;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
@@ -114,13 +113,6 @@ namespace UnityEngine
 				if (!c.destroyed && c is T t) list.Add(t);
 			return list.ToArray();
 		}
-		public Component[] GetComponents(Type type)
-		{
-			var list = new List<Component>();
-			foreach (Component c in components)
-				if (!c.destroyed && type.IsInstanceOfType(c)) list.Add(c);
-			return list.ToArray();
-		}
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
@@ -151,6 +143,7 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
+			if (!activeInHierarchy) return;
 			bool found = false;
 			foreach (Component c in components.ToArray())
 				if (!c.destroyed && c is MonoBehaviour) found |= Host.Send(c, methodName, value);
@@ -174,9 +167,7 @@ namespace UnityEngine
 		public GameObject gameObject => owner;
 		public Transform transform => owner?.transform;
 		public override string name { get => owner != null ? owner.name : base.name; set { if (owner != null) owner.name = value; else base.name = value; } }
-		public string tag { get => owner.tag; set => owner.tag = value; }
 		public Collider collider => GetComponent<Collider>();
-		public Renderer renderer => GetComponent<Renderer>();
 
 		public T GetComponent<T>() => owner.GetComponent<T>();
 		public Component GetComponent(Type type) => owner.GetComponent(type);
@@ -202,7 +193,6 @@ namespace UnityEngine
 				if (owner != null) Host.Refresh(owner, this);
 			}
 		}
-		public bool isActiveAndEnabled => enabledFlag && owner != null && owner.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -218,8 +208,6 @@ namespace UnityEngine
 		public void CancelInvoke() => Host.invokes.RemoveAll(i => i.target == this);
 		public void CancelInvoke(string methodName) => Host.invokes.RemoveAll(i => i.target == this && i.method == methodName);
 		public bool IsInvoking(string methodName) => Host.invokes.Exists(i => i.target == this && i.method == methodName);
-
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public enum Space { World, Self }
@@ -234,7 +222,6 @@ namespace UnityEngine
 		public Vector3 localScale = Vector3.one;
 
 		internal Transform Root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
-		public Transform root => Root;
 		public Transform parent { get => parentT; set => SetParent(value, true); }
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
@@ -292,14 +279,6 @@ namespace UnityEngine
 			Quaternion q = Quaternion.Euler(eulers);
 			if (relativeTo == Space.Self) localRotation = localRotation * q;
 			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-		public void Translate(Vector3 v) => localPosition += v;
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.parentT) if (t == p) return true;
-			return false;
 		}
 		public Transform Find(string n)
 		{
