@@ -160,7 +160,7 @@ public static class Program
 			}
 		}
 		text.AppendFormat("Score {0}  moves {1}  par: in time {2}, late {3}, expelled {4}\n", game.Score, game.Moves, game.InTimePar, game.LatePar, game.ExpelledPar);
-		text.AppendFormat("Timer {0}\n", Timer.Running ? Timer.RemainingTimeAsInt + " s" + (Timer.Paused ? " (paused)" : "") : "stopped");
+		text.AppendFormat("{0}Timer {1}\n", game.GamePaused ? "Paused. " : "", Timer.Running ? Timer.RemainingTimeAsInt + " s" + (Timer.Paused ? " (paused)" : "") : "stopped");
 		if (game.BoostersManager != null)
 		{
 			text.Append("Boosters:");

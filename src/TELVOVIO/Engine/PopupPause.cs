@@ -19,5 +19,16 @@ namespace TELVOVIO.Engine
 		{
 			ClosePopup();
 		}
+
+		// While open, the back key resumes, as its button does.
+		private void OnEnable()
+		{
+			AndroidKeysManager.PushMethod(Resume);
+		}
+
+		private void OnDisable()
+		{
+			AndroidKeysManager.RemoveMethod(Resume);
+		}
 	}
 }
