@@ -218,6 +218,9 @@ public class GameScene
 		meshRenderer.Questions.ScoredColor = new Color(0.5f, 1f, 0.5f, 1f);
 		meshRenderer.Questions.FailedColor = new Color(1f, 0.5f, 0.5f, 1f);
 		meshRenderer.Questions.OutOfReachColor = Color.grey;
+		Color[] themeColors = { new Color(1f, 1f, 0f, 1f), Color.blue, new Color(1f, 0f, 1f, 1f), new Color(1f, 0.5f, 0f, 1f), new Color(0.5f, 0f, 1f, 1f) };
+		for (int i = 0; i < Themes.Length; ++i)
+			meshRenderer.Questions.DefaultColors[(int)Themes[i]].TileColor = themeColors[i];
 		return map;
 	}
 

@@ -160,6 +160,10 @@ public class MeshMapRenderer : MapRenderer
 					}
 
 					tmpMaterial.color						= tmpColor;
+
+					// Drawn, so the tile takes its next state and can react to clicks.
+					if (tmpTile.ShouldRender)
+						tmpTile.OnRendered();
 				}
 			}
 		}
