@@ -300,6 +300,7 @@ public class GameScene
 		bar.m_step2 = Label("LateStep", bar.gameObject, "");
 		bar.m_parThumb = Obj("Thumb", bar.gameObject).AddComponent<ParThumbUI>();
 		bar.m_parThumb.CurrentValueLabel = Label("ThumbValue", bar.m_parThumb.gameObject, "");
+		EventDelegate.Add(bar.m_progressBar.onChange, new EventDelegate(bar.m_parThumb, "UpdateValue"));
 		panel.ParBar = bar;
 
 		ChronoUI chrono = Obj("Chrono", panel.gameObject).AddComponent<ChronoUI>();

@@ -257,6 +257,9 @@ public class GameManager : Singleton<GameManager>
 		WrongAnswers = 0;
 		m_specialBonus = 0;
 		m_multiplicator = 1f;
+		lateBonus = false;
+		cantBeLate = false;
+		Failure = false;
 		
 		// Thresholds are scaled from the map par, e.g. a par of 10 gives 15 moves in time, 25 late
 		// and 40 expelled.

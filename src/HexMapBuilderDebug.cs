@@ -126,7 +126,9 @@ public class HexMapBuilderDebug : MapBuilder<HexMap>
 							break;
 						case TileType.SPECIAL:
 							tileName = "Special";
-							tempTile = tilesGameObject.AddComponent<SpecialMapTile>();
+							SpecialMapTile specialTile = tilesGameObject.AddComponent<SpecialMapTile>();
+							specialTile.SetSpecialQuestion(SourceMap.Specials[i, j], SourceMap.Questions[i, j]);
+							tempTile = specialTile;
 							break;
 					}
 					tilesGameObject.name = tileName;

@@ -59,7 +59,8 @@ public class ObstacleMapTile : MapTile
     {
         if(p_group == null || p_group.Count == 0)
         {
-            m_group.Clear();
+            // A new list: the old one is still shared by the other members.
+            m_group = new List<ObstacleMapTile>();
             GroupID = -1;
             GroupLayout = GroupType.NONE;
         }

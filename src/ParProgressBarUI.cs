@@ -129,6 +129,7 @@ public class ParProgressBarUI : MonoBehaviour
 				if (!GameManager.Instance.cantBeLate)
 				{
 					m_step2.text = m_secondFlag.ToString(); 
+					m_step2.gameObject.SetActive(true);
 				}
 				else
 				{

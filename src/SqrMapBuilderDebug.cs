@@ -75,7 +75,9 @@ public class SqrMapBuilderDebug : MapBuilder<SqrMap>
 						break;
 					case TileType.EXIT:
 						strName = "Exit";
-						tile = go.AddComponent<ExitMapTile>();
+						ExitMapTile exit = go.AddComponent<ExitMapTile>();
+						exit.SetQuestion(SourceMap.Questions[i, j]);
+						tile = exit;
 						break;
 					case TileType.QUESTION:
 						strName = "Question";
@@ -89,7 +91,9 @@ public class SqrMapBuilderDebug : MapBuilder<SqrMap>
 						break;
 					case TileType.SPECIAL:
 						strName = "Special";
-						tile = go.AddComponent<SpecialMapTile>();
+						SpecialMapTile special = go.AddComponent<SpecialMapTile>();
+						special.SetSpecialQuestion(SourceMap.Specials[i, j], SourceMap.Questions[i, j]);
+						tile = special;
 						break;
 					}
 

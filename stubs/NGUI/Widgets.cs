@@ -159,12 +159,24 @@ public class UITexture : UIWidget
 	public Texture mainTexture;
 }
 
-/// <summary>A bar filled to value, from 0 to 1.</summary>
+/// <summary>A bar filled to value, from 0 to 1; onChange runs when the value changes.</summary>
 public class UIProgressBar : MonoBehaviour
 {
 	float mValue = 1f;
 
-	public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+
+	public float value
+	{
+		get { return mValue; }
+		set
+		{
+			float v = Mathf.Clamp01(value);
+			if (v == mValue) return;
+			mValue = v;
+			EventDelegate.Execute(onChange);
+		}
+	}
 }
 
 /// <summary>The top of a UI hierarchy; every enabled root is in list.</summary>
