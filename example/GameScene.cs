@@ -185,8 +185,7 @@ public class GameScene
 			sprite.SetDimensions(100, 100);
 			tile.AddComponent<BoxCollider>();
 			mapObj.AddComponent<HexMapBuilderNGUI>().TilePrefab = tile;
-			mapObj.AddComponent<NGUIMapRenderer>();
-			SetupRenderer(mapObj.GetComponent<NGUIMapRenderer>());
+			SetupRenderer(mapObj.AddComponent<NGUIMapRenderer>());
 			return map;
 		}
 
