@@ -17,10 +17,11 @@ public class GameScene
 	public StoreShop Shop = new StoreShop();
 
 	/// <param name="debug">null for the NGUI map, "hex" or "square" for the debug views.</param>
-	public static GameScene Build(string debug = null)
+	/// <param name="boosters">The booster types chosen before the game, null for the default choice.</param>
+	public static GameScene Build(string debug = null, List<string> boosters = null)
 	{
 		GameScene scene = new GameScene();
-		scene.Create(debug);
+		scene.Create(debug, boosters);
 		scene.Root.SetActive(true);
 		return scene;
 	}
@@ -28,7 +29,7 @@ public class GameScene
 	private UIAtlas m_atlas;
 	private GameManager m_game;
 
-	private void Create(string debug)
+	private void Create(string debug, List<string> boosters)
 	{
 		Root = Obj("Scene", null);
 		Root.SetActive(false);
@@ -42,8 +43,8 @@ public class GameScene
 		localization.DefaultLanguage = SystemLanguage.English;
 		localization.Language = "English";
 		managers.AddComponent<AccountManager>().gameStartedWithBoostersEnabled = true;
-		// CampusMap is left out, so its shop button shows.
-		managers.AddComponent<BoosterManager>().SelectedBoosters = new List<string> { "Cheat", "Timer", "Rollers", "SelectTheme" };
+		// By default CampusMap is left out, so its shop button shows.
+		managers.AddComponent<BoosterManager>().SelectedBoosters = boosters ?? new List<string> { "Cheat", "Timer", "Rollers", "SelectTheme" };
 		managers.AddComponent<AndroidKeysManager>();
 		managers.AddComponent<Timer>();
 		QuestionManager questions = managers.AddComponent<QuestionManager>();
@@ -133,10 +134,15 @@ public class GameScene
 			selector.Buttons.Add(button);
 		}
 
+		TutorialScreenActions tutorial = Popup<TutorialScreenActions>("TutorialScreen", ui, overlayTexture);
+		Label("HowToPlay", tutorial.gameObject, "Cross the campus from its entry to its exit: tap a tile beside you and answer its question. A right answer moves you on, a wrong one costs a move. Reach the exit within the par to be in time.");
+		Button(Obj("TutorialClose", tutorial.gameObject), tutorial, "ClosePopup");
+
 		// The score screen that follows a game: its replay button starts a new one from the start screen.
-		EventDelegate replay = new EventDelegate(m_game, "InitGame");
-		replay.parameters[0].value = true;
-		EventDelegate.Add(Button(Obj("Replay", Obj("ScoreScreen", ui)), null, null).onClick, replay);
+		ScoreScreenActions score = Popup<ScoreScreenActions>("ScoreScreen", ui, overlayTexture);
+		Label("Title", score.gameObject, "Final score");
+		score.ScoreLabel = Label("ScoreScreenValue", score.gameObject, "");
+		Button(Obj("Replay", score.gameObject), score, "ClosePopup");
 
 		FloatingLabelFactory labels = managers.AddComponent<FloatingLabelFactory>();
 		labels.NGUIParent = Map.gameObject;

@@ -1,7 +1,8 @@
 // The start: builds the scene, runs the frames through the Unity stand-in and turns typed commands
 // (standard input, one a line) into the clicks and keys that NGUI and Unity would deliver.
-//   show | click NAME | key NAME | wait SECONDS      options: --seed N, -- debug hex|square
+//   show | click NAME | key NAME | wait SECONDS      options: --seed N, --boosters TYPE,TYPE,..., debug hex|square
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -15,15 +16,18 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		string debug = null;
+		List<string> boosters = null;
 		for (int i = 0; i < args.Length; ++i)
 		{
 			if (args[i] == "--seed" && i + 1 < args.Length)
 				UnityEngine.Random.InitState(int.Parse(args[++i]));
+			else if (args[i] == "--boosters" && i + 1 < args.Length)
+				boosters = args[++i].Split(',').ToList();
 			else if (args[i] == "debug" && i + 1 < args.Length)
 				debug = args[++i];
 		}
 
-		GameScene.Build(debug);
+		GameScene.Build(debug, boosters);
 		Settle();
 		Console.WriteLine("Type show, click NAME, key NAME or wait SECONDS.");
 		string line;

@@ -1,16 +1,28 @@
 using System;
 
 /// <summary>
-/// This build has no tutorial screen: showing it reports it closed at once.
+/// The tutorial screen: a popup in the scene with a short how-to-play text and a close button.
+/// Closing it runs the action given to ShowTutorial.
 /// </summary>
-public static class TutorialScreenActions
+public class TutorialScreenActions : PopupUI
 {
+	private bool m_disabled;
+
+	/// <summary>
+	/// Opens the tutorial screen; once DisableTutorial has been called it opens nothing and
+	/// onClosed runs at once.
+	/// </summary>
 	public static void ShowTutorial(string first, Action onClosed)
 	{
-		onClosed();
+		TutorialScreenActions tutorial = FindObjectOfType<TutorialScreenActions>(true);
+		if (tutorial.m_disabled)
+			onClosed();
+		else
+			tutorial.OpenPopup(onClosed);
 	}
 
 	public static void DisableTutorial()
 	{
+		FindObjectOfType<TutorialScreenActions>(true).m_disabled = true;
 	}
 }

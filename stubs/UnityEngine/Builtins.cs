@@ -170,8 +170,11 @@ namespace UnityEngine
 		// Playing lasts the clip's length in scaled game time, or until Stop when looping.
 		public bool isPlaying => playing && (loop || Host.time < endTime);
 
+		// Says which clip starts, as nothing is heard.
 		public void Play()
 		{
+			if (clip != null)
+				Console.WriteLine("Sound: " + clip.name);
 			playing = clip != null;
 			endTime = Host.time + (clip != null ? clip.length : 0f);
 		}

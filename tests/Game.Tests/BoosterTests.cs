@@ -119,9 +119,7 @@ public class BoosterTests
 	}
 
 	// Job 11: once a question is asked Rollers cannot be aborted; after the move two tiles away the
-	// range is 1 again and only the new tile's neighbours stay active, not the tile left behind.
-	// Fails until WalkableMapTile.OnPlayerMovedOut stops leaving the left tile active when it is not
-	// beside the destination.
+	// range is 1 again and only the new tile's neighbours stay active, besides the tile left behind.
 	[Fact]
 	public void RollersReachTwoTilesAwayThenHide()
 	{

@@ -37,6 +37,28 @@ public class GameFlowTests
 			Play.Step(tile);
 	}
 
+	// Job 6: the tutorial is the first screen and closes into the avatar choice; once disabled it
+	// shows no more.
+	[Fact]
+	public void TheTutorialClosesIntoTheAvatarChoice()
+	{
+		Host.Reset();
+		GameScene.Build();
+		Program.Settle();
+		Assert.NotNull(Object.FindObjectOfType<TutorialScreenActions>());
+		Assert.False(Game.AvatarSelectionUI.gameObject.activeSelf);
+
+		Play.Do("click TutorialClose");
+		Assert.Null(Object.FindObjectOfType<TutorialScreenActions>());
+		Assert.True(Game.AvatarSelectionUI.gameObject.activeSelf);
+
+		bool closed = false;
+		TutorialScreenActions.DisableTutorial();
+		TutorialScreenActions.ShowTutorial(null, () => closed = true);
+		Assert.True(closed);
+		Assert.Null(Object.FindObjectOfType<TutorialScreenActions>());
+	}
+
 	// Job 6: the game waits for the avatar choice, then places the player on the entry.
 	[Fact]
 	public void TheAvatarChoiceStartsTheGameOnTheEntry()
@@ -57,13 +79,20 @@ public class GameFlowTests
 		Assert.False(MapTile.MasterLock);
 	}
 
-	// Job 6: after a game, Replay shows the start screen over a new map, and Play starts it.
+	// Job 6, 10: a game over opens the score screen with the final score; its Replay, there only
+	// then, shows the start screen over a new map, and Play starts it.
 	[Fact]
 	public void ReplayStartsANewGameFromTheStartScreen()
 	{
 		Play.Start();
+		Assert.StartsWith("Nothing named Replay", Play.Do("click Replay"));
 		WalkTo(Game.CurrentMap.Exit);
-		Play.Do("click InTimeOK", "click Replay");
+		Play.Do("click InTimeOK");
+		ScoreScreenActions screen = Object.FindObjectOfType<ScoreScreenActions>();
+		Assert.Equal((Game.Score * 2).ToString(), screen.ScoreLabel.text);
+
+		Play.Do("click Replay");
+		Assert.False(screen.gameObject.activeSelf);
 
 		Assert.True(Game.StartScreen.gameObject.activeSelf);
 		Assert.Equal(1f, Game.StartScreen.PlayButton.GetComponent<UISprite>().alpha);
@@ -78,7 +107,7 @@ public class GameFlowTests
 		Assert.Same(Game.CurrentMap.Entry, Game.Player.CurrentTile);
 	}
 
-	// Fails until StartGame resets lateBonus, cantBeLate and Failure, and the par bar shows its late step again.
+	// A replay resets lateBonus, cantBeLate and Failure, and the par bar shows its late step again.
 	[Fact]
 	public void AReplayForgetsTheLastGamesExcuse()
 	{
@@ -88,6 +117,7 @@ public class GameFlowTests
 		Play.Step(Play.Next<QuestionMapTile>());
 		Play.Do("click Apply");
 		Game.EndGame();
+		Program.Settle();
 		Play.Do("click JustInTimeOK", "click Replay", "click Play", "click Boy");
 
 		Assert.False(Game.cantBeLate);

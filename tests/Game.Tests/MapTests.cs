@@ -6,12 +6,14 @@ using Xunit;
 
 public class MapTests
 {
-	// The example's scene, built but not started: its map is generated from the first frame on.
+	// The example's scene, built but not started, its tutorial skipped: its map is generated from the first frame on.
 	private static GameScene Scene(int seed = 3)
 	{
 		Host.Reset();
 		Random.InitState(seed);
-		return GameScene.Build();
+		GameScene scene = GameScene.Build();
+		TutorialScreenActions.DisableTutorial();
+		return scene;
 	}
 
 	// A map alone, woken with these settings (Awake sizes its matrices).

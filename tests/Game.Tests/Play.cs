@@ -11,8 +11,8 @@ using Xunit;
 public static class Play
 {
 	/// <summary>
-	/// A fresh scene with a generated map; with avatar set, the avatar is chosen and the player
-	/// stands on the entry.
+	/// A fresh scene, past the tutorial, with a generated map; with avatar set, the avatar is chosen
+	/// and the player stands on the entry.
 	/// </summary>
 	public static GameScene Start(int seed = 3, bool avatar = true, string debug = null)
 	{
@@ -20,6 +20,7 @@ public static class Play
 		Random.InitState(seed);
 		GameScene scene = GameScene.Build(debug);
 		Program.Settle();
+		Do("click TutorialClose");
 		if (avatar)
 			Do("click Boy");
 		return scene;
