@@ -58,8 +58,8 @@ public class ChronoUI : MonoBehaviour
 					// change text color to warning color
 					if( warningColorWithAlpha != m_chronoLabel.color )
 					{
-						// Only starts when the colour differs, so the tween is not restarted on
-						// every fixed step.
+						// Only starts when the colour differs; TweenToColor keeps a tween already
+						// running to it.
 						TweenToColor( warningColorWithAlpha, 0.15f );
 					}
 				}
@@ -137,6 +137,11 @@ public class ChronoUI : MonoBehaviour
 			if( tColor == null )
 			{
 				tColor = m_chronoLabel.gameObject.AddComponent<TweenColor>();
+			}
+			// A tween already running to this colour is left to finish.
+			else if( tColor.enabled && tColor.to == p_color )
+			{
+				return;
 			}
 
 			tColor.SetStartToCurrentValue();

@@ -335,14 +335,15 @@ public class GameManager : Singleton<GameManager>
 		if (BoostersListUI != null)
 			m_tweenCounter += BoostersListUI.TriggerStartAnim();
 
+		// With no tween started, no StartAnimComplete follows: the player is placed at once.
+		if (m_tweenCounter <= 0)
+			PlacePlayer();
 	}
 
 	public void StartAnimComplete()
 	{
 		m_tweenCounter--;
 
-		// Uses <= so that a zero count, when no panel animates, still places the player on the
-		// first call.
 		if ( m_tweenCounter <= 0)
 			PlacePlayer();
 	}
@@ -419,7 +420,7 @@ public class GameManager : Singleton<GameManager>
 				result = GameOverResult.EXPELLED;
 				m_multiplicator = ExpelledScoreMult;
 			}
-			else if (Moves > LatePar && !cantBeLate)
+			else if (Moves >= LatePar && !cantBeLate)
 			{
 				result = GameOverResult.LATE;
 				m_multiplicator = LateScoreMult;

@@ -49,8 +49,12 @@ public class GameOverPopupUI : PopupUI
 		}
 		
 		// OpenPopup returns early when the popup is already active, but the chosen panel is still
-		// shown and becomes current.
+		// shown and becomes current, in place of the one shown before.
 		OpenPopup( closureCallback );
+		if( m_current != null && m_current != panel )
+		{
+			m_current.Hide();
+		}
 		panel.Show();
 		m_current = panel;
 	}

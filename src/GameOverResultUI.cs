@@ -157,5 +157,10 @@ public class GameOverResultUI : MonoBehaviour
 				m_scoreScaleUp.RestartTween();
 			}
 		}
+		else if( ScoreValueLabel != null )
+		{
+			// Too small a rise to count up: the final score shows at once.
+			ScoreValueLabel.text = m_targetScore.ToString("F0");
+		}
 	}
 }

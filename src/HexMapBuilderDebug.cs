@@ -177,7 +177,7 @@ public class HexMapBuilderDebug : MapBuilder<HexMap>
 			if (background != null)
 			{
 				// A temporary tile is created only to measure the mesh size with the current
-				// orientation, then destroyed.
+				// orientation, then destroyed at once, which the editor also allows.
 				GameObject refGameObject = Instantiate(TilePrefab) as GameObject;
 				
 				Hexagon hexComponent = refGameObject.GetComponent<Hexagon>();
@@ -185,7 +185,7 @@ public class HexMapBuilderDebug : MapBuilder<HexMap>
 
 				Vector3 refTileSize = refGameObject.GetComponent<MeshFilter>().mesh.bounds.size;
 				
-				Destroy(refGameObject);
+				DestroyImmediate(refGameObject);
 				
 				Vector3 bgPosition = transform.position;
 				// Pushed back on z so the tiles draw in front of the background.

@@ -8,6 +8,9 @@ public abstract class MapBuilder<T> : MonoBehaviour where T : Map
 
     protected virtual void Awake()
     {
+        // Taken here too, so a generation started from another Start finds the map.
+        SourceMap = GetComponent<T>();
+
         // BuildMap runs on start, on each step and on completion, so it must handle partly
         // generated maps.
         MapGenerator.OnGenerationStarted += BuildMap;
@@ -18,6 +21,13 @@ public abstract class MapBuilder<T> : MonoBehaviour where T : Map
     protected virtual void Start()
     {
         SourceMap = GetComponent<T>();
+    }
+
+    protected virtual void OnDestroy()
+    {
+        MapGenerator.OnGenerationStarted -= BuildMap;
+        MapGenerator.OnGenerationStep -= BuildMap;
+        MapGenerator.OnGenerationCompleted -= OnMapGenerated;
     }
 
     protected virtual void OnMapGenerated()

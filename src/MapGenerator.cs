@@ -212,8 +212,8 @@ public class MapGenerator : Singleton<MapGenerator>
 
 	/// <summary>
 	/// Returns null, so no coroutine starts, when a run for a different map is already in progress
-	/// or this map has reached 1000 attempts. A retry on the same map reuses the existing GenData,
-	/// which keeps its attempt count.
+	/// or this map has reached 1000 attempts, which also ends the run. A retry on the same map
+	/// reuses the existing GenData, which keeps its attempt count.
 	/// </summary>
 	private IEnumerator GenerateMap(Map p_mapInfo)
 	{
@@ -226,6 +226,9 @@ public class MapGenerator : Singleton<MapGenerator>
 			
 			if (GenData.GenerationAttempts >= 1000)
 			{
+				// Gives up: the run ends and frees the tiles, so a later request can start again.
+				GenData = null;
+				MapTile.MasterLock.ReleaseLock(this);
 				return null;
 			}
 		}
@@ -326,7 +329,9 @@ public class MapGenerator : Singleton<MapGenerator>
 
 				// Edge-column tiles are never filled, even with one open neighbour, since entry
 				// and exit are picked from them.
-				if ( coord.x > 0 && coord.x < GenData.SourceMap.Width - 1 && tmpNeighbors.Count < 2 )
+				// A tile filled in the last pass is a candidate again and is passed over.
+				if ( coord.x > 0 && coord.x < GenData.SourceMap.Width - 1 && tmpNeighbors.Count < 2
+					&& GenData.SourceMap.Types[coord.x, coord.y] != TileType.OBSTACLE )
 				{
 					deadEnds.Add(coord);
 

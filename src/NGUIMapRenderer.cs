@@ -228,14 +228,18 @@ public class NGUIMapRenderer : MapRenderer
             else if (tile.State == TileState.ACTIVE)
             {
                 // An unscored active tile is refreshed with a fade on any other state change; a
-                // scored one still returns true without animation.
+                // scored one is set at once.
                 if (!question.Scored)
                     FadeOutIn(tile, 0.15f, tile.OnRendered);
+                else
+                    return false;
             }
             else if (tile.State == TileState.OUTOFREACH)
             {
                 if (question.AnswerStateChanged)
                     FadeOutIn(tile, 0.15f, tile.OnRendered);
+                else
+                    return false;
             }
             else
                 return false;
@@ -285,6 +289,8 @@ public class NGUIMapRenderer : MapRenderer
             {
                 if (!specl.Scored)
                     FadeOutIn(tile, 0.15f, tile.OnRendered);
+                else
+                    return false;
             }
             else
                 return false;
@@ -536,7 +542,7 @@ public class NGUIMapRenderer : MapRenderer
                 spriteName = GetTileObject(ob);
                 // Triangle groups place one shared sprite at the group's bottom centre instead of
                 // on this tile.
-                if ((ob.IsInGroup && ob.GroupLayout == ObstacleMapTile.GroupType.TRIANGLE_DOWN) || ob.GroupLayout == ObstacleMapTile.GroupType.TRIANGLE_TOP)
+                if (ob.IsInGroup && (ob.GroupLayout == ObstacleMapTile.GroupType.TRIANGLE_DOWN || ob.GroupLayout == ObstacleMapTile.GroupType.TRIANGLE_TOP))
                     childSprite.transform.position = GetBigObstaclePos(ob.Group);
                 break;
             default: break;

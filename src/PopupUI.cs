@@ -155,11 +155,7 @@ public class PopupUI : MonoBehaviour
 			return;
 		}
 
-		if( m_closureCallback != null )
-		{
-			// Runs while still active, before the locks are released.
-			m_closureCallback();
-		}
+		System.Action closureCallback = m_closureCallback;
 
 		gameObject.SetActive(false);
 
@@ -173,6 +169,13 @@ public class PopupUI : MonoBehaviour
 		if( Overlay != null )
 		{
 			Overlay.enabled = false;
+		}
+
+		if( closureCallback != null )
+		{
+			// Runs once this popup is closed and unlocked, so the callback may open a popup, this
+			// one too, that keeps its locks.
+			closureCallback();
 		}
 	}
 }

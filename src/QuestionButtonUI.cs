@@ -17,6 +17,7 @@ public class QuestionButtonUI : MonoBehaviour
     // Label
     public UILabel Label;
     private Color m_defaultLabelColor;
+    private bool m_defaultLabelColorSet;
 
     // Button states
     private bool m_locked;
@@ -72,8 +73,8 @@ public class QuestionButtonUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs the same lookups as Start on every enable, so the references and the default label
-    /// colour stay current after the object is reactivated.
+    /// Runs the same lookups as Start on every enable, so the references stay current after the
+    /// object is reactivated.
     /// </summary>
     protected void OnEnable()
     {
@@ -88,9 +89,13 @@ public class QuestionButtonUI : MonoBehaviour
         }
         else
         {
-            // The colour at enable time becomes the one Reset restores. If a tween has left a
-            // colour on the label, that colour is kept.
-            m_defaultLabelColor = Label.color;
+            // The colour at the first enable becomes the one Reset restores, so a colour that a
+            // tween has left on the label is not taken on a later enable.
+            if (!m_defaultLabelColorSet)
+            {
+                m_defaultLabelColor = Label.color;
+                m_defaultLabelColorSet = true;
+            }
         }
         m_parentUI = GetComponentInParent<QuestionUI>();
         if (m_parentUI == null)

@@ -152,6 +152,7 @@ public class QuestionManager : Singleton<QuestionManager>
             {
                 message += item + " | ";
             }
+            LogExtension.DevLog(message, LogExtension.Severity.ERROR);
             return;
         }
 
@@ -169,8 +170,9 @@ public class QuestionManager : Singleton<QuestionManager>
             QuestionDescriptor newDescriptor = new QuestionDescriptor(questionID, array);
             m_questions.Add(questionID, newDescriptor);
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            LogExtension.DevLog(e.Message, LogExtension.Severity.ERROR);
         }
     }
 

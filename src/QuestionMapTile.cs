@@ -68,8 +68,7 @@ public class QuestionMapTile : WalkableMapTile
 
     public override string ToString()
     {
-        // Throws when no question is set, because CurrentQuestion is used without a null check.
-        return string.Format("{0} {1} Tile", CurrentQuestion.Theme, Type);
+        return string.Format("{0} {1} Tile", Theme, Type);
     }
 
     public virtual void RenewQuestion()

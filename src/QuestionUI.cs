@@ -399,8 +399,13 @@ public class QuestionUI : MonoBehaviour
     public void TimeOut()
     {
         // A null selection means the answer passed to ValidateAnswer in Deactivate is treated as
-        // no answer.
+        // no answer. The answers lock as after a click, so none is taken while the screen closes.
         m_selectedAnswer = null;
+        foreach (QuestionButtonUI button in AnswerButtons)
+        {
+            button.Locked = true;
+        }
+        m_lockAnswers = true;
         Hide(true);
     }
 

@@ -55,6 +55,7 @@ public class RollersBooster : ContextualBooster
     private void UnequipRollers()
     {
         m_lockAbort = false;
+        Question.OnAsked -= PreventAbortion;
         Question.OnAnswered -= QuestionAnswered;
         PlayerAvatar.OnPlayerMoveStart -= PlayerStartedMoving;
         CasualUtilities.Singleton<GameManager>.Instance.Player.MovementRange = m_baseMvmtRange;

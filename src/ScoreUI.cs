@@ -38,7 +38,8 @@ public class ScoreUI : MonoBehaviour
         m_displayedValue = GameManager.Instance.Score;
         Hold = false;
 
-        m_defaultDepth = ScoreLabel.depth;
+        if (ScoreLabel != null)
+            m_defaultDepth = ScoreLabel.depth;
     }
 
     private void Update()

@@ -99,7 +99,8 @@ public class SelectThemeBooster : ContextualBooster
     }
     protected override void AbortBooster() 
     {
-		m_ui.ClosePopup(0.5f);
+		if (m_ui != null)
+			m_ui.ClosePopup(0.5f);
 		Clean();
 		base.AbortBooster(); 
     }

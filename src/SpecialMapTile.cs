@@ -50,7 +50,7 @@ public class SpecialMapTile : QuestionMapTile
 
     public override string ToString()
     {
-        return string.Format("{0} {1} Tile (Bonus: {2})", CurrentQuestion.Theme, Type, Effect);
+        return string.Format("{0} {1} Tile (Bonus: {2})", Theme, Type, Effect);
     }
 
     public override void AskQuestion()
@@ -88,6 +88,7 @@ public class SpecialMapTile : QuestionMapTile
                 });
             else
             {
+                ApplyEffect(Effect);
                 RemoveChildObject();
                 GameManager.Instance.Player.MoveTo(this);
             }

@@ -169,7 +169,7 @@ public class SqrMapBuilderDebug : MapBuilder<SqrMap>
 			if (backgroundGo != null)
 			{
 				GameObject tile = (Instantiate(TilePrefab) as GameObject);
-				Vector3 r3TileRelativeSize = Vector3.Scale(tile.transform.localScale, tile.GetComponent<MeshFilter>().mesh.bounds.size);
+				Vector3 r3TileRelativeSize = Vector3.Scale(tile.transform.localScale, tile.GetComponent<MeshFilter>().sharedMesh.bounds.size);
 				// The instance exists only to measure the tile size.
 				Destroy(tile);
 
@@ -197,8 +197,10 @@ public class SqrMapBuilderDebug : MapBuilder<SqrMap>
 			for (int j = 0; j < SourceMap.Height; ++j) 
 			{				
 				// Tiles leave the map here, so BuildMap finds every cell empty and creates new
-				// ones.
-				Destroy (SourceMap.RemoveTile (new CasualUtilities.Index2D( i, j ), false).gameObject);
+				// ones; an empty cell has none to destroy.
+				MapTile tile = SourceMap.RemoveTile (new CasualUtilities.Index2D( i, j ), false);
+				if (tile != null)
+					Destroy (tile.gameObject);
 			}
 		}
 

@@ -51,6 +51,8 @@ public class TopPanelUI : Singleton<TopPanelUI> {
 			// Check there are any valid tweens.
 			if (m_tweenCounter <= 0) ToTimerSwitchStep();
 		}
+		// Without a par bar the chrono comes in at once.
+		else ContinueTimerSwitch();
 
 		// Score must be acitve for tutorial.
 		if (Score != null) Score.Hold = true;
@@ -160,6 +162,8 @@ public class TopPanelUI : Singleton<TopPanelUI> {
 			// Activate ParBar so it's transition can run.
 			ParBar.gameObject.SetActive(true);
 		}
+		// Without a par bar the switch completes at once, releasing the score.
+		else ToParSwitchComplete();
 
 		// Disable Chrono transition so it is not available for interaction.
 		if (Chrono != null) Chrono.gameObject.SetActive(false);               

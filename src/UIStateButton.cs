@@ -12,8 +12,9 @@ public class UIStateButton : UIButton {
 	protected override void OnInit() {
 		base.OnInit();
 
-		// Taken after base init, so releasing restores the scene's scale rather than Vector3.one.
-		m_defaultScale = transform.localScale;
+		// Taken after base init, so releasing restores the tween target's scene scale rather than
+		// Vector3.one.
+		m_defaultScale = tweenTarget.transform.localScale;
 	}
 
 	public override void SetState(State state, bool instant) {

@@ -79,6 +79,20 @@ public class GameFlowTests
 		Assert.False(MapTile.MasterLock);
 	}
 
+	// With no panel to animate the start, the avatar choice places the player at once.
+	[Fact]
+	public void WithNoStartAnimationTheAvatarChoicePlacesThePlayer()
+	{
+		Play.Start(avatar: false);
+		Game.TopPanel = null;
+		Game.PauseTrigger = null;
+		Game.BoostersListUI = null;
+
+		Play.Do("click Boy");
+		Assert.Same(Game.CurrentMap.Entry, Game.Player.CurrentTile);
+		Assert.False(MapTile.MasterLock);
+	}
+
 	// Job 6, 10: a game over opens the score screen with the final score; its Replay, there only
 	// then, shows the start screen over a new map, and Play starts it.
 	[Fact]
@@ -93,6 +107,7 @@ public class GameFlowTests
 
 		Play.Do("click Replay");
 		Assert.False(screen.gameObject.activeSelf);
+		Assert.All(Game.BoostersManager.Boosters, b => Assert.True(b.Locked));
 
 		Assert.True(Game.StartScreen.gameObject.activeSelf);
 		Assert.Equal(1f, Game.StartScreen.PlayButton.GetComponent<UISprite>().alpha);
@@ -235,10 +250,20 @@ public class GameFlowTests
 		Assert.Equal(Game.Score * 2, ScoreScreenActions.LastFinalScore);
 	}
 
+	// A rise too small to count up shows the final score at once.
+	[Fact]
+	public void AFinalScoreTooCloseToCountUpShowsAtOnce()
+	{
+		Play.Start();
+		Game.GameOverUI.m_inTime.ScoreAnimDuration = 10000f;
+		WalkTo(Game.CurrentMap.Exit);
+		Assert.Equal((Game.Score * 2).ToString(), Game.GameOverUI.m_inTime.ScoreValueLabel.text);
+	}
+
 	[Theory]
 	[InlineData(0, 5, 10, false, GameOverResult.IN_TIME)]
-	[InlineData(-1, 0, 10, false, GameOverResult.JUST_IN_TIME)]
-	[InlineData(-2, -1, 10, false, GameOverResult.LATE)]
+	[InlineData(-1, 1, 10, false, GameOverResult.JUST_IN_TIME)]
+	[InlineData(-2, 0, 10, false, GameOverResult.LATE)]
 	[InlineData(-3, -2, 0, false, GameOverResult.EXPELLED)]
 	[InlineData(-3, -2, 0, true, GameOverResult.JUST_IN_TIME)]
 	public void TheResultComparesTheMovesWithThePars(int inTime, int late, int expelled, bool cantBeLate, GameOverResult result)

@@ -140,6 +140,25 @@ public class MapTests
 		Assert.Equal(map.Width - 1, map.Par);
 	}
 
+	// After a thousand attempts generation gives up, and a later start runs again.
+	[Fact]
+	public void GenerationGivesUpAfterAThousandAttemptsThenStartsAgain()
+	{
+		Map map = Scene().Map;
+		int minPar = map.minPar, maxPar = map.maxPar;
+		map.minPar = map.maxPar = 1000;
+		Host.Frame();
+		for (int i = 0; i < 20000 && MapGenerator.Instance.Generating; ++i)
+			Host.Frame();
+		Assert.False(MapGenerator.Instance.Generating);
+
+		map.minPar = minPar;
+		map.maxPar = maxPar;
+		MapGenerator.Instance.StartMapGeneration(map);
+		Program.Settle();
+		Assert.True(map.Valid);
+	}
+
 	[Fact]
 	public void AnchorsPlaceEntryExitAndSpecials()
 	{

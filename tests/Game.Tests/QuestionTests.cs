@@ -81,12 +81,30 @@ public class QuestionTests
 		Assert.Equal(Timer.RemainingTimeAsInt.ToString(), chrono.m_chronoLabel.text);
 		Assert.Equal(chrono.warningColor, chrono.m_chronoLabel.color);
 
-		Play.Do("wait 5");
+		// An answer clicked while the timed-out question closes is too late.
+		for (int i = 0; i < 300 && Timer.Running; ++i)
+			Host.Frame();
+		Play.Answer(true);
 		Assert.False(Timer.Running);
 		Assert.False(QuestionManager.Instance.UI.gameObject.activeSelf);
 		Assert.True(tile.Failed);
 		Assert.Equal(1, Play.Game.Moves);
 		Assert.Same(Play.Game.CurrentMap.Entry, Play.Game.Player.CurrentTile);
+	}
+
+	// An answer button's label gets back its own colour after the button was hidden and shown again.
+	[Fact]
+	public void AnAnswerLabelKeepsItsColourAcrossReactivation()
+	{
+		Play.Start();
+		Play.Click(Play.Next<QuestionMapTile>());
+		QuestionButtonUI button = QuestionManager.Instance.UI.AnswerButtons[0];
+		Color colour = button.Label.color;
+		button.ChangeState(Color.red, Color.red, true);
+		button.gameObject.SetActive(false);
+		button.gameObject.SetActive(true);
+		button.Reset();
+		Assert.Equal(colour, button.Label.color);
 	}
 
 	private const string Header = "id,theme,statement,answer1,answer2,answer3,answer4\n";

@@ -192,6 +192,17 @@ public class RenderTests
 		Assert.Empty(map.GetComponentsInChildren<MapTile>());
 	}
 
+	// A builder destroyed with its scene builds no more tiles when a map is generated again.
+	[Fact]
+	public void ADestroyedBuilderBuildsNoMore()
+	{
+		Map map = Play.Start().Map;
+		Object.DestroyImmediate(map.GetComponent<HexMapBuilderNGUI>());
+		MapGenerator.Instance.StartMapGeneration(map);
+		Program.Settle();
+		Assert.DoesNotContain(map.Tiles.Cast<MapTile>(), t => t != null);
+	}
+
 	// Job 4: the hex debug view: hexagon meshes over a background of the map's size, coloured by type.
 	[Fact]
 	public void HexDebugViewShowsColouredHexagons()
@@ -233,6 +244,18 @@ public class RenderTests
 		Host.Frame();
 		Assert.True(tiles[0, 0] == null);
 		CheckTiles(map);
+	}
+
+	[Fact]
+	public void SquareRebuildPassesOverAnEmptyCell()
+	{
+		Map map = Play.Start(debug: "square").Map;
+		SqrMapBuilderDebug builder = map.GetComponent<SqrMapBuilderDebug>();
+		map.SetEmpty(map.Tiles.Cast<MapTile>().First(t => t.GetType() == typeof(QuestionMapTile)).Coords);
+		builder.CleanAndRebuild();
+		builder.CleanAndRebuild();
+		Host.Frame();
+		Assert.Equal(map.Count - 1, map.GetComponentsInChildren<MapTile>().Length);
 	}
 
 	[Theory]

@@ -143,6 +143,22 @@ public class UiTests
 		Assert.Equal((depth, UILabel.Effect.None), (score.depth, score.effectStyle));
 	}
 
+	// Without a par bar the chrono still comes in, and goes with the score released.
+	[Fact]
+	public void WithoutAParBarTheChronoStillSwaps()
+	{
+		Play.Start();
+		TopPanelUI panel = Play.Game.TopPanel;
+		panel.ParBar = null;
+		Play.Click(Play.Next<QuestionMapTile>());
+		Assert.True(panel.Chrono.gameObject.activeSelf);
+
+		TapRightAnswer();
+		Program.Settle();
+		Assert.False(panel.Chrono.gameObject.activeSelf);
+		Assert.False(panel.Score.Hold);
+	}
+
 	// Job 16: the start screen's play button shrinks while pressed.
 	[Fact]
 	public void PlayButtonShrinksWhilePressed()
