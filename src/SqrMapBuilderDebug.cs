@@ -54,7 +54,7 @@ public class SqrMapBuilderDebug : MapBuilder<SqrMap>
 					}
 
 					// World size of one tile is its local scale times its mesh bounds.
-					Vector3 r3TileRelativeSize = Vector3.Scale(go.transform.localScale, go.GetComponent<MeshFilter>().mesh.bounds.size);
+					Vector3 r3TileRelativeSize = Vector3.Scale(go.transform.localScale, go.GetComponent<MeshFilter>().sharedMesh.bounds.size);
 					Vector3 r3TotalSize = Vector3.Scale(r3TileRelativeSize, SourceMap.GetRelativeSize());
 					// Centres the grid on the builder: x grows with i and y falls with j. With a
 					// total width of 4 and tile width 1, column 0 lands at position.x - 1.5.

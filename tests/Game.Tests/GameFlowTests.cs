@@ -158,6 +158,7 @@ public class GameFlowTests
 		Assert.Equal(par > 0, popup.ParBonusLabel.gameObject.activeSelf);
 		Assert.Equal(par == 0, popup.ScoreBonusLabel.gameObject.activeSelf);
 		Assert.NotSame(tile, Game.Player.CurrentTile);
+		Assert.False(tile.ShouldRender);
 
 		Play.Do("click SpecialOK");
 		Assert.Same(tile, Game.Player.CurrentTile);
