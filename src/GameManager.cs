@@ -164,7 +164,7 @@ public class GameManager : Singleton<GameManager>
 			if (boosterModel == null)
 				continue;
 
-			GameObject currentBooster = Instantiate(boosterModel) as GameObject;
+			GameObject currentBooster = Instantiate(boosterModel);
 
 			if (currentBooster)
 				BoostersManager.AddBooster(currentBooster.GetComponent<ContextualBooster>());

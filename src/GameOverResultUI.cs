@@ -144,7 +144,7 @@ public class GameOverResultUI : MonoBehaviour
 		m_targetScore = GameManager.Instance.FinalScore;
 
 		// compute delta_score/seconds
-		m_scoreDelta = (float)(m_targetScore - m_currentScore) / (ScoreAnimDuration > 0.0f ? ScoreAnimDuration : 1.0f);
+		m_scoreDelta = (m_targetScore - m_currentScore) / (ScoreAnimDuration > 0.0f ? ScoreAnimDuration : 1.0f);
 
 		// animate score text if needed
 		m_animateScore = (m_scoreDelta > 1.0f);

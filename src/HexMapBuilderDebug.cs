@@ -44,7 +44,7 @@ public class HexMapBuilderDebug : MapBuilder<HexMap>
 						tempTile = null;
 					}
 					else
-						tilesGameObject = Instantiate(TilePrefab) as GameObject;
+						tilesGameObject = Instantiate(TilePrefab);
 
 					//setup position / size / rotation
 					Hexagon hexComponent = tilesGameObject.GetComponent<Hexagon>();
@@ -178,7 +178,7 @@ public class HexMapBuilderDebug : MapBuilder<HexMap>
 			{
 				// A temporary tile is created only to measure the mesh size with the current
 				// orientation, then destroyed at once, which the editor also allows.
-				GameObject refGameObject = Instantiate(TilePrefab) as GameObject;
+				GameObject refGameObject = Instantiate(TilePrefab);
 				
 				Hexagon hexComponent = refGameObject.GetComponent<Hexagon>();
 				hexComponent.FlatTopped = SourceMap.FlatTopped;

@@ -613,7 +613,7 @@ public class NGUIMapRenderer : MapRenderer
             // NGUI calls OnAnimationComplete by name with the tile as its argument; renaming that
             // method breaks this.
             EventDelegate inDel = new EventDelegate(this, "OnAnimationComplete");
-            inDel.parameters.SetValue(new EventDelegate.Parameter((UnityEngine.Object)tile, string.Empty), 0);
+            inDel.parameters.SetValue(new EventDelegate.Parameter(tile, string.Empty), 0);
             inTween.AddOnFinished(inDel);
             inTween.method = UITweener.Method.EaseOut;
             
@@ -638,7 +638,7 @@ public class NGUIMapRenderer : MapRenderer
             colorTween.tweenGroup = TileAnimTweenGroup;
             colorTween.method = UITweener.Method.EaseOut;
             EventDelegate del = new EventDelegate(this, "OnAnimationComplete");
-            del.parameters.SetValue(new EventDelegate.Parameter((UnityEngine.Object)tile, string.Empty), 0);
+            del.parameters.SetValue(new EventDelegate.Parameter(tile, string.Empty), 0);
             colorTween.AddOnFinished(del);
             colorTween.PlayForward();
         }
@@ -698,7 +698,7 @@ public class NGUIMapRenderer : MapRenderer
             alphaTween.AddOnFinished(() => endAnimCallback());
 
         EventDelegate del = new EventDelegate(this, "OnAnimationComplete");
-        del.parameters.SetValue(new EventDelegate.Parameter((UnityEngine.Object)tile, string.Empty), 0);
+        del.parameters.SetValue(new EventDelegate.Parameter(tile, string.Empty), 0);
         alphaTween.AddOnFinished(del);
         alphaTween.PlayForward();
     }

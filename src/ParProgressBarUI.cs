@@ -69,7 +69,7 @@ public class ParProgressBarUI : MonoBehaviour
 			if( m_progressBar != null )
 			{
 				// The value is the fraction of ExpelledPar, e.g. 12 moves of 40 gives 0.3.
-				m_progressBar.value = (float)m_currentValue / m_maxValue;
+				m_progressBar.value = m_currentValue / m_maxValue;
 			}
 		}
 	}
@@ -110,7 +110,7 @@ public class ParProgressBarUI : MonoBehaviour
 				
 				// Example: width 400 and ExpelledPar 40 give 10 px per move. InTimePar 15 makes
 				// green 150 px, and LatePar 30 makes red 100 px.
-				float ratio = (float)progressBarWidth / (float)m_maxValue;
+				float ratio = (float)progressBarWidth / m_maxValue;
 				
 				float greenSize = ratio * m_firstFlag;
 				
@@ -138,7 +138,7 @@ public class ParProgressBarUI : MonoBehaviour
 				}
 			}
 
-			m_progressBar.value = (float)m_currentValue / m_maxValue;
+			m_progressBar.value = m_currentValue / m_maxValue;
 		}
 	}
 	

@@ -260,7 +260,7 @@ public class QuestionUI : MonoBehaviour
         {
             // Only the first min(AnswersCount, button count) buttons get a label. Any other button
             // keeps the empty text set by Reset.
-            string[] answersRandomOrder = Randomizer.Randomize(Current.Answers) as string[];
+            string[] answersRandomOrder = Randomizer.Randomize(Current.Answers);
             int i;
             for (i = 0; i < Current.AnswersCount && i < AnswerButtons.Count; ++i)
             {

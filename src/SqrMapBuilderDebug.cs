@@ -50,7 +50,7 @@ public class SqrMapBuilderDebug : MapBuilder<SqrMap>
 					}
 					else
 					{
-						go = (Instantiate(TilePrefab) as GameObject);
+						go = Instantiate(TilePrefab);
 					}
 
 					// World size of one tile is its local scale times its mesh bounds.
@@ -168,7 +168,7 @@ public class SqrMapBuilderDebug : MapBuilder<SqrMap>
 
 			if (backgroundGo != null)
 			{
-				GameObject tile = (Instantiate(TilePrefab) as GameObject);
+				GameObject tile = Instantiate(TilePrefab);
 				Vector3 r3TileRelativeSize = Vector3.Scale(tile.transform.localScale, tile.GetComponent<MeshFilter>().sharedMesh.bounds.size);
 				// The instance exists only to measure the tile size.
 				Destroy(tile);
