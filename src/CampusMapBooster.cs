@@ -11,7 +11,7 @@ public class CampusMapBooster : ContextualBooster
     /// </summary>
     protected override void ActivateBooster()
     {
-        MapTile[,] mapTiles = Singleton<GameManager>.Instance.CurrentMap.Tiles;
+        MapTile[,] mapTiles = GameManager.Instance.CurrentMap.Tiles;
         foreach (MapTile mapTile in mapTiles)
         {
             // Only walkable Question and Special tiles are revealed; every other tile keeps its

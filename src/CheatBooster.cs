@@ -7,12 +7,12 @@ public class CheatBooster : ContextualBooster
     protected override void ActivateBooster()
     {
         // Resolves only while a question UI is open; the sound and End still run either way.
-        if (CasualUtilities.Singleton<QuestionManager>.Instance.UI != null)
+        if (QuestionManager.Instance.UI != null)
         {
-            CasualUtilities.Singleton<QuestionManager>.Instance.UI.Resolve();
+            QuestionManager.Instance.UI.Resolve();
         }
 		
-		CasualUtilities.Singleton<SoundManager>.Instance.Play("boosters", false);
+		SoundManager.Instance.Play("boosters", false);
 		
         End();
     }

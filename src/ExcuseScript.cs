@@ -12,15 +12,15 @@ public class ExcuseScript : ContextualBooster
         // lateness entirely; lateBonus is set in both cases.
         if (!InfiniteMove)
         {
-		    Singleton<GameManager>.Instance.LatePar += AdditionalMove;
-		    Singleton<GameManager>.Instance.ExpelledPar += AdditionalMove;
+		    GameManager.Instance.LatePar += AdditionalMove;
+		    GameManager.Instance.ExpelledPar += AdditionalMove;
         }
         else
         {
-		    Singleton<GameManager>.Instance.cantBeLate = true;   
+		    GameManager.Instance.cantBeLate = true;   
         }
 
-        Singleton<GameManager>.Instance.lateBonus = true;
+        GameManager.Instance.lateBonus = true;
 	}
 
     protected override void InitializeBooster() { }

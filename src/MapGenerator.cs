@@ -513,7 +513,7 @@ public class MapGenerator : Singleton<MapGenerator>
 
 
 		// create path between entry and exit
-		GenData.SourceMap.SetPath(finalEntryCoords, finalExitCoords, Singleton<QuestionManager>.Instance.GetRandomTheme());
+		GenData.SourceMap.SetPath(finalEntryCoords, finalExitCoords, QuestionManager.Instance.GetRandomTheme());
 		GenData.SourceMap.DeterminePar();
 	}
 
@@ -593,7 +593,7 @@ public class MapGenerator : Singleton<MapGenerator>
 
 		
 		// create path between entry and exit
-		GenData.SourceMap.SetPath(finalEntryCoords, finalExitCoords, Singleton<QuestionManager>.Instance.GetRandomTheme());
+		GenData.SourceMap.SetPath(finalEntryCoords, finalExitCoords, QuestionManager.Instance.GetRandomTheme());
 		GenData.SourceMap.DeterminePar();
 	}
 
@@ -1016,7 +1016,7 @@ public class MapGenerator : Singleton<MapGenerator>
 
 		// Themes used by neighbouring questions or specials are passed as exclusions; NONE is
 		// never excluded.
-		return Singleton<QuestionManager>.Instance.GetRandomTheme(tmpAssignedCats);
+		return QuestionManager.Instance.GetRandomTheme(tmpAssignedCats);
 	}
 
 	#endregion

@@ -24,7 +24,7 @@ public class PlayerAvatar : MonoBehaviour
     public bool Stuck 
     { 
         // This is true when no path to the exit starts from the tile the avatar stands on.
-        get { return !Singleton<GameManager>.Instance.CurrentMap.PathToExitExists(CurrentTile, false); }
+        get { return !GameManager.Instance.CurrentMap.PathToExitExists(CurrentTile, false); }
     }
 
     public int MovementRange

@@ -13,9 +13,9 @@ public class RollersBooster : ContextualBooster
 	protected override void ActivateBooster()
 	{
 		// Saves the range before overriding it so UnequipRollers can restore it.
-		m_baseMvmtRange = CasualUtilities.Singleton<GameManager>.Instance.Player.MovementRange;
+		m_baseMvmtRange = GameManager.Instance.Player.MovementRange;
 		
-		CasualUtilities.Singleton<GameManager>.Instance.Player.MovementRange = MovementRange;
+		GameManager.Instance.Player.MovementRange = MovementRange;
 		
 		Question.OnAnswered += QuestionAnswered;
 		PlayerAvatar.OnPlayerMoveStart += PlayerStartedMoving;
@@ -24,7 +24,7 @@ public class RollersBooster : ContextualBooster
         Question.OnAsked += PreventAbortion;
 		m_lockAbort = false;
 		
-		CasualUtilities.Singleton<SoundManager>.Instance.Play("boosters", false);
+		SoundManager.Instance.Play("boosters", false);
 	}
 
     protected override void InitializeBooster() { }
@@ -58,7 +58,7 @@ public class RollersBooster : ContextualBooster
         Question.OnAsked -= PreventAbortion;
         Question.OnAnswered -= QuestionAnswered;
         PlayerAvatar.OnPlayerMoveStart -= PlayerStartedMoving;
-        CasualUtilities.Singleton<GameManager>.Instance.Player.MovementRange = m_baseMvmtRange;
+        GameManager.Instance.Player.MovementRange = m_baseMvmtRange;
     }
 
     /// <summary>

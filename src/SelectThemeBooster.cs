@@ -21,7 +21,7 @@ public class SelectThemeBooster : ContextualBooster
 	{
 		// Subscribed before the early Abort below, whose Clean unsubscribes it again.
 		Question.OnAsked += CheckMovedElseWhere;
-		PlayerAvatar player = CasualUtilities.Singleton<GameManager>.Instance.Player;
+		PlayerAvatar player = GameManager.Instance.Player;
 		WalkableMapTile[] tiles = player.GetTilesInRange();
 		
 		m_elligible = tiles.Where(t => t is QuestionMapTile && t.Type == TileType.QUESTION)
@@ -52,7 +52,7 @@ public class SelectThemeBooster : ContextualBooster
             }
         }
 		
-		CasualUtilities.Singleton<SoundManager>.Instance.Play("boosters", false);
+		SoundManager.Instance.Play("boosters", false);
 	}
 	
 	protected override void InitializeBooster()
