@@ -108,10 +108,10 @@ public class HexMapBuilderNGUI : MapBuilder<HexMap>
 
                     // Determine sizing information
                     Vector3 tileSize = new Vector3(spriteRenderer.width, spriteRenderer.height, 0f);
-                    Vector3 tileRelativeSize = Vector3.Scale(tileSize, SourceMap.GetRelativeSize());
+                    Vector3 mapSize = Vector3.Scale(tileSize, SourceMap.GetRelativeSize());
 
                     // Calculate root position, around which everything will be positioned
-                    Vector3 rootPosition = Vector3.zero - new Vector3(tileRelativeSize.x * 0.5f, -tileRelativeSize.y * 0.5f, 0f);
+                    Vector3 rootPosition = Vector3.zero - new Vector3(mapSize.x * 0.5f, -mapSize.y * 0.5f, 0f);
 
                     // Calculate additional offset
                     Vector3 relativeOffset = Vector3.zero;

@@ -458,19 +458,18 @@ public class MapGenerator : Singleton<MapGenerator>
 
 	/// <summary>
 	/// Picks a random open tile in column 0 as entry and one in the last column as exit. If a
-	/// column has no open tile, a random tile there is cleared. Its loop variable named x indexes
-	/// rows.
+	/// column has no open tile, a random tile there is cleared.
 	/// </summary>
 	private void GeneratePath()
     {
         #region Entry Search
         GenData.candidates.Clear();
 
-		for (int x = 0; x < GenData.SourceMap.Height; x++)
+		for (int y = 0; y < GenData.SourceMap.Height; y++)
 		{
-			if (GenData.SourceMap.Types[0, x] == TileType.NONE)
+			if (GenData.SourceMap.Types[0, y] == TileType.NONE)
 			{
-                Index2D tmpTileCoord = new Index2D(0, x);
+                Index2D tmpTileCoord = new Index2D(0, y);
 
                 GenData.candidates.Add(tmpTileCoord);
 			}

@@ -99,11 +99,11 @@ public class MeshMapRenderer : MapRenderer
 
 		if (transform.childCount > 0)
 		{
-			GameObject tmpTile					= transform.GetChild(0).gameObject;
+			GameObject background					= transform.GetChild(0).gameObject;
 
-			if (tmpTile != null)
+			if (background != null)
 			{
-				tmpTile.GetComponent<MeshRenderer>().material.color = Color.cyan;
+				background.GetComponent<MeshRenderer>().material.color = Color.cyan;
 			}
 		}
 	}

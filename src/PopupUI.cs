@@ -105,12 +105,12 @@ public class PopupUI : MonoBehaviour
 					// the next close starts from the original delay.
 					tween.delay += delay;
 
-					void OnStartClosing()
+					void RemoveExtraDelay()
 					{
 						tween.delay -= delay;
 					}
 
-					EventDelegate.Add( tween.onFinished, OnStartClosing, true );
+					EventDelegate.Add( tween.onFinished, RemoveExtraDelay, true );
 				}
 	
 				tween.RestartTween();

@@ -197,9 +197,9 @@ public class QuestionManager : Singleton<QuestionManager>
                                 select pair.Key.Theme != theme ? int.MaxValue : pair.Value).Min();
             
             // And then pick any with equal minimum occurances (there can be many, which means we are mixing the questions up pretty well)
-            available = (from questions in m_questionsByTheme[theme]
-                         where m_questionsPlaced[questions] <= minOccurences
-                         select questions).ToList();
+            available = (from descriptor in m_questionsByTheme[theme]
+                         where m_questionsPlaced[descriptor] <= minOccurences
+                         select descriptor).ToList();
         }
            
 

@@ -34,18 +34,18 @@ public class QuestionUI : MonoBehaviour
         public void DeactivateAll()
         {
             Janitor.gameObject.SetActive(false);
-            foreach (UITextureByTheme tByT in SpecialThemeTextures)
+            foreach (UITextureByTheme textureByTheme in SpecialThemeTextures)
             {
-                tByT.TextureObj.gameObject.SetActive(false);
+                textureByTheme.TextureObj.gameObject.SetActive(false);
             }
         }
 
         public UITexture GetTeacherByTheme(QuestionTheme theme)
         {
-            UITextureByTheme uiUTbT = SpecialThemeTextures.FirstOrDefault(x => x.Theme == theme);
+            UITextureByTheme textureByTheme = SpecialThemeTextures.FirstOrDefault(x => x.Theme == theme);
             // An entry themed NONE is never returned, so a missing theme and NONE both produce no
             // texture.
-            return (uiUTbT != null && uiUTbT.Theme != QuestionTheme.NONE) ? uiUTbT.TextureObj : null;
+            return (textureByTheme != null && textureByTheme.Theme != QuestionTheme.NONE) ? textureByTheme.TextureObj : null;
         }
     }
 
@@ -56,16 +56,16 @@ public class QuestionUI : MonoBehaviour
         
         public void DeactivateAll()
         {
-            foreach (UITextureByTheme tByT in QuestionThemeTextures)
+            foreach (UITextureByTheme textureByTheme in QuestionThemeTextures)
             {
-                tByT.TextureObj.gameObject.SetActive(false);
+                textureByTheme.TextureObj.gameObject.SetActive(false);
             }
         }
 
         public UITexture GetBookByTheme(QuestionTheme theme)
         {
-            UITextureByTheme uiUTbT = QuestionThemeTextures.FirstOrDefault(x => x.Theme == theme);
-            return (uiUTbT != null && uiUTbT.Theme != QuestionTheme.NONE) ? uiUTbT.TextureObj : null;
+            UITextureByTheme textureByTheme = QuestionThemeTextures.FirstOrDefault(x => x.Theme == theme);
+            return (textureByTheme != null && textureByTheme.Theme != QuestionTheme.NONE) ? textureByTheme.TextureObj : null;
         }
     }
 	

@@ -30,17 +30,17 @@ public class SpecialResultUI : PopupUI
 
         public void DeactivateAll()
         {
-            foreach (UITextureByEffect tEbT in _List)
+            foreach (UITextureByEffect textureByEffect in _List)
             {
-                tEbT.TextureObj.gameObject.SetActive(false);
+                textureByEffect.TextureObj.gameObject.SetActive(false);
             }
         }
 
         public UITexture GetGiftByEffect(SpecialEffect p_effect)
         {
-            UITextureByEffect uiUTbE = _List.FirstOrDefault(x => x.Effect == p_effect);
+            UITextureByEffect textureByEffect = _List.FirstOrDefault(x => x.Effect == p_effect);
             // An entry with effect NONE is never returned, so NONE shows no gift.
-            return (uiUTbE != null && uiUTbE.Effect != SpecialEffect.NONE) ? uiUTbE.TextureObj : null;
+            return (textureByEffect != null && textureByEffect.Effect != SpecialEffect.NONE) ? textureByEffect.TextureObj : null;
         }
     }
 

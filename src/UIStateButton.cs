@@ -33,22 +33,22 @@ public class UIStateButton : UIButton {
 
 	public void UpdateScale(State state, bool instant) {
 		if (tweenTarget == null) return;
-		TweenScale p_temp;
+		TweenScale tween;
 		switch(state) {
 			case State.Pressed:
-				p_temp = TweenScale.Begin(tweenTarget, duration, PressedScale);
+				tween = TweenScale.Begin(tweenTarget, duration, PressedScale);
 				// Pressed always snaps at once, whatever instant was passed.
 				instant = true;
 				break;
 			default:
-				p_temp = TweenScale.Begin(tweenTarget, duration, m_defaultScale);
+				tween = TweenScale.Begin(tweenTarget, duration, m_defaultScale);
 				break;
 		}
 
 		// Instant means jump to the end value and stop the tweener.
-		if(instant && p_temp != null) {
-			p_temp.value = p_temp.to;
-			p_temp.enabled = false;
+		if(instant && tween != null) {
+			tween.value = tween.to;
+			tween.enabled = false;
 		}
 	}
 

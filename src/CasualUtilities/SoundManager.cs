@@ -317,11 +317,11 @@ namespace CasualUtilities
 			AudioSource [] toDelete = gameObject.GetComponents <AudioSource>();
 			
 			// remove them immediately
-			foreach (AudioSource var in toDelete)
+			foreach (AudioSource audioSource in toDelete)
 			{
 				// DestroyImmediate removes the components now, before Start adds the new ones in
 				// the same call.
-				DestroyImmediate(var);
+				DestroyImmediate(audioSource);
 			}
 			
 			// reset the audio sources array if it already exists

@@ -6,7 +6,7 @@ namespace TELVOVIO.Engine
 		/// <summary>
 		/// The details arrive as a list of strings, one per entry.
 		/// </summary>
-		void OnProductsDetailsReceive(List<string> JDProductsDetailsListener);
+		void OnProductsDetailsReceive(List<string> productsDetails);
 
 		void OnProductsDetailsReceiveFailure(BillingResponseCode responseCode);
 
