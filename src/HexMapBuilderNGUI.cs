@@ -123,7 +123,7 @@ public class HexMapBuilderNGUI : MapBuilder<HexMap>
                         if (SourceMap.EvenLayout)
                         {
                             relativeOffset.x = x * 0.75f;
-                            relativeOffset.y = (y + (((x % 2) != 0) ? 0f : 0.5f)) * -1f; ;
+                            relativeOffset.y = (y + (((x % 2) != 0) ? 0f : 0.5f)) * -1f;
                         }
                         else
                         {

@@ -17,7 +17,7 @@ public abstract class BoosterListUI : MonoBehaviour
 	
 	protected bool m_markedAsChanged;
 	
-	// Must be initialized or link to the UIWiget attached to this gameobject
+	// Must be initialized or link to the UIWidget attached to this gameobject
 	protected UIWidget m_widgetComponent;
 	
     public bool HorizontalList;

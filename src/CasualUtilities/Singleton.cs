@@ -62,8 +62,7 @@ namespace CasualUtilities
 		public static void Destroy()
 		{
 			// Requires an existing instance, since Instance is null otherwise.
-			T currentInstance = Instance;
-            Destroy(currentInstance.gameObject);
+            Destroy(Instance.gameObject);
             // Cleared at once so a new instance can register, although Unity removes the old
             // object only at frame end.
             m_instance = null;
