@@ -8,7 +8,7 @@ public abstract class MapBuilder<T> : MonoBehaviour where T : Map
 
     protected virtual void Awake()
     {
-        // Taken here too, so a generation started from another Start finds the map.
+        // Taken here, not in Start, so a generation started from another Start finds the map.
         SourceMap = GetComponent<T>();
 
         // BuildMap runs on start, on each step and on completion, so it must handle partly
@@ -20,7 +20,6 @@ public abstract class MapBuilder<T> : MonoBehaviour where T : Map
 
     protected virtual void Start()
     {
-        SourceMap = GetComponent<T>();
     }
 
     protected virtual void OnDestroy()
